@@ -8,7 +8,11 @@ namespace Tests
   static class Tool
   {
     public static readonly string Out = Path.GetFullPath(Path.Combine(
-      Path.GetDirectoryName(new Uri(typeof(Tool).Assembly.CodeBase).LocalPath), "../../../out"));
+      Path.GetDirectoryName(new Uri(typeof(Tool).Assembly.CodeBase).LocalPath), "../../../../out"));
+
+    // The runtime record that GacInstaller reads, for this process and the programs it starts.
+    static Tool() =>
+      Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Out, "../stubs/registry"));
 
     public static string Run(string file, string arguments, string workDir = null, string input = null)
     {

@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using AssemblyCache.Internal;
+using Xunit;
+
+namespace Tests
+{
+  public class GacToolsTests
+  {
+    static string InGac(string dll) =>
+      Tool.Exe("gacutil.exe", "/l \"" + Tool.Exe("GetAssVersion.exe", "\"" + dll + "\"") + "\"").Trim();
+
+    [Fact]
+    public void CommandLineInstallsAndRemovesTheFilesBesideIt()
+    {
+      string dir = Tool.TempDir();
+      File.Copy(Path.Combine(Tool.Out, "GacTools.exe"), Path.Combine(dir, "GacTools.exe"));
+      string dll = Tool.StrongNamed(dir, "VELTELIX.Base.dll");
+      Tool.Run(Path.Combine(dir, "GacTools.exe"), "/i", dir);
+      Assert.Equal("true", InGac(dll));
+      Tool.Run(Path.Combine(dir, "GacTools.exe"), "/u VELTELIX.Web.dll", dir);
+      Assert.Equal("true", InGac(dll));
+      Tool.Run(Path.Combine(dir, "GacTools.exe"), "/U velteliX.base.dll", dir);
+      Assert.Equal("false", InGac(dll));
+    }
+
+    [Fact]
+    public void WindowListsPresentFilesAndCommitsCheckedItems()
+    {
+      string dir = Tool.TempDir();
+      string dll = Tool.StrongNamed(dir, "VELTELIX.Wpf.dll");
+      File.Copy(dll, Path.Combine(dir, "Other.dll"));
+      var installer = new GacInstaller(dir, null);
+      var runtimes = new ComboBox();
+      var list = new CheckedListBox();
+      Assert.True(installer.Initialize(runtimes, list));
+      // The record holds only the 4.0 runtime, so every present candidate, WPF too, is listed.
+      Assert.Equal(new object[] { ".NET 4.0 Runtime (4.0, 4.5)" }, runtimes.Items.Cast());
+      Assert.Equal("VELTELIX.Wpf.dll", list.Items[0].ToString());
+      Assert.Single(list.Items);
+      Assert.False(list.GetItemChecked(0));
+
+      using (var ui = new Ui())
+      {
+        list.SetItemChecked(0, true);
+        installer.ApplyGacChanges(null);
+        Assert.Equal("true", InGac(dll));
+        installer.BeginRefresh();
+        Assert.True(list.GetItemChecked(0));
+
+        // An unchanged item runs no tool: what was removed behind its back stays removed.
+        Tool.Run("gacutil", "-u " + Path.GetFileNameWithoutExtension(dll), dir);
+        installer.ApplyGacChanges(null);
+        Assert.Equal("false", InGac(dll));
+        Assert.Equal(2, ui.Messages.Count);
+        Assert.Contains("GAC Tools: Successfully added/removed", ui.Messages[1]);
+      }
+    }
+
+    [Fact]
+    public void ProgressDialogReportsWhetherTheWorkFinished()
+    {
+      using (var ui = new Ui())
+      {
+        Assert.True(ProgressDialog.Execute(null, "T", "wait", delegate { }));
+        Assert.False(ProgressDialog.Execute(null, "T", "wait", delegate { throw new IOException("disk full"); }));
+        Assert.Equal(new[] { "T: disk full" }, ui.Messages);
+      }
+    }
+  }
+
+  static class Extensions
+  {
+    public static object[] Cast(this ComboBox.ObjectCollection items)
+    {
+      var array = new object[items.Count];
+      items.CopyTo(array, 0);
+      return array;
+    }
+  }
+}
