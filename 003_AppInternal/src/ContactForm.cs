@@ -63,12 +63,12 @@ namespace App.Internal
 
 		private void _OnLoad(object sender, EventArgs e)
 		{
-			txtEmail.Text = MainForm.settings.kheb.vfnu;
+			txtEmail.Text = MainForm.settings.Contact.Email;
 			// The saved address fills both boxes so the confirmation check passes for it.
-			txtEmail2.Text = MainForm.settings.kheb.vfnu;
-			txtName.Text = MainForm.settings.kheb.vfnv;
-			txtPhone.Text = MainForm.settings.kheb.vfnw;
-			txtOrderNo.Text = MainForm.settings.kheb.vfnx;
+			txtEmail2.Text = MainForm.settings.Contact.Email;
+			txtName.Text = MainForm.settings.Contact.Name;
+			txtPhone.Text = MainForm.settings.Contact.PhoneNumber;
+			txtOrderNo.Text = MainForm.settings.Contact.OrderNumber;
 
 			if (null != file) txtMsg.Text = file;
 
@@ -176,10 +176,10 @@ namespace App.Internal
 
 		private void _SaveSettings()
 		{
-			MainForm.settings.kheb.vfnu = txtEmail.Text;
-			MainForm.settings.kheb.vfnv = txtName.Text;
-			MainForm.settings.kheb.vfnw = txtPhone.Text;
-			MainForm.settings.kheb.vfnx = txtOrderNo.Text;
+			MainForm.settings.Contact.Email = txtEmail.Text;
+			MainForm.settings.Contact.Name = txtName.Text;
+			MainForm.settings.Contact.PhoneNumber = txtPhone.Text;
+			MainForm.settings.Contact.OrderNumber = txtOrderNo.Text;
 			MainForm.settings.bnsi();
 		}
 		private void _OnCancel(object sender, EventArgs e)

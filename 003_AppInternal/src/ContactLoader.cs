@@ -41,6 +41,19 @@ namespace App.Internal
 
         private string filePath;
 
+        /// <summary>Saves the contact info to the file, in the form the constructor reads.</summary>
+        public void bnsi()
+        {
+            var doc = new XmlDocument();
+            XmlElement configEl = doc.CreateElement("ContactUs");
+            configEl.SetAttribute("name", Contact.Name);
+            configEl.SetAttribute("phoneNo", Contact.PhoneNumber);
+            configEl.SetAttribute("email", Contact.Email);
+            configEl.SetAttribute("orderNo", Contact.OrderNumber);
+            doc.AppendChild(doc.CreateElement("DebugTools")).AppendChild(configEl);
+            doc.Save(filePath);
+        }
+
         ///<summary>The contact info object</summary>
         public ContactInfo Contact = new ContactInfo();
 

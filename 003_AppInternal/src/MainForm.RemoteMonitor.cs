@@ -71,6 +71,14 @@ namespace App.Internal {
                     : base(AppInfo.orup()) {
                 }
 
+                /// <summary>
+                /// A Show request is answered on the window's thread, after its alert closes.
+                /// </summary>
+                protected override void OnRequest(Subscriptions<AlertKind, object>.ongp subscription, DispatchBase<AlertKind>.uybz msg) {
+                    if (msg.Kind == AlertKind.Show)
+                        syncContext.Post(new AlertSubscriber(subscription, msg).DispatchAlert, null);
+                }
+
                 private class AlertSubscriber {
                     Subscriptions<AlertKind, object>.ongp subscription;
                     int processId;

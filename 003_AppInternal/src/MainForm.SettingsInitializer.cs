@@ -105,7 +105,7 @@ namespace App.Internal {
 
                 bool show_alert = false;
                 // Alerts are on whenever the showalert switch is present, whatever its value.
-                if (Launcher.CommandLine.uhlq["showalert"] != null)
+                if (Launcher.CommandLine.Arguments["showalert"] != null)
                     show_alert = true;
 
                 RemoteMonitor.Start(this, show_alert);
