@@ -14,14 +14,16 @@ namespace Tests
     static Tool() =>
       Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Out, "../stubs/registry"));
 
-    public static string Run(string file, string arguments, string workDir = null, string input = null)
-    {
-      var info = new ProcessStartInfo(file, arguments)
+    public static Process Start(string file, string arguments, string workDir = null) =>
+      Process.Start(new ProcessStartInfo(file, arguments)
       {
         UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true,
         WorkingDirectory = workDir ?? Out,
-      };
-      using (var p = Process.Start(info))
+      });
+
+    public static string Run(string file, string arguments, string workDir = null, string input = null)
+    {
+      using (var p = Start(file, arguments, workDir))
       {
         if (input != null) p.StandardInput.Write(input);
         p.StandardInput.Close();
