@@ -53,8 +53,10 @@ namespace Tests
         Assert.Equal("Remote Debug Monitor joined session 'T1'.", monitor.StandardOutput.ReadLine());
         Assert.Equal("Press enter to exit.", monitor.StandardOutput.ReadLine());
         Tool.Exe("VeltelixApp.exe", "send T1@M1 \"two\\lines\nhere\"");
+        Assert.Matches(@"^VeltelixApp\(\d+\): two\\lines$", monitor.StandardOutput.ReadLine());
+        Assert.Equal("here", monitor.StandardOutput.ReadLine());
         monitor.StandardInput.WriteLine();
-        Assert.Matches(@"^VeltelixApp\(\d+\): two\\lines\nhere\n$", monitor.StandardOutput.ReadToEnd());
+        Assert.True(monitor.WaitForExit(5000));
       }
     }
 
