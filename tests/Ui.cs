@@ -23,7 +23,7 @@ namespace Tests
       {
         foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
         {
-          if (!form.Visible || !seen.Add(form)) continue;
+          if (!form.Visible || !form.Modal || !seen.Add(form)) continue;
           if (form.GetType().Name == "MessageBoxForm")
           {
             FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
