@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 using App.Internal;
 using Xunit;
@@ -13,16 +11,9 @@ namespace Tests
 {
   public class DebugToolsTestAndContactTests
   {
-    static MainForm Open()
-    {
-      typeof(Launcher).GetProperty("CommandLine").SetValue(null, new CommandLine(new string[0]));
-      var form = new MainForm();
-      form.Show();
-      return form;
-    }
+    static MainForm Open() => DebugToolsWindowTests.Open();
 
-    static ToolStripMenuItem Tools(MainForm form, int index) =>
-      (ToolStripMenuItem)((ToolStripMenuItem)form.MainMenuStrip.Items[1]).DropDownItems[index];
+    static ToolStripMenuItem Tools(MainForm form, int index) => DebugToolsWindowTests.Tools(form, index);
 
     static ToolStripItem RunTest(MainForm form, int index) => Tools(form, 3).DropDownItems[index];
 

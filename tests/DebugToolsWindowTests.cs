@@ -12,7 +12,7 @@ namespace Tests
 {
   public class DebugToolsWindowTests
   {
-    static MainForm Open(params string[] args)
+    internal static MainForm Open(params string[] args)
     {
       typeof(Launcher).GetProperty("CommandLine").SetValue(null, new CommandLine(args));
       var form = new MainForm();
@@ -20,7 +20,7 @@ namespace Tests
       return form;
     }
 
-    static ToolStripMenuItem Tools(MainForm form, int index) =>
+    internal static ToolStripMenuItem Tools(MainForm form, int index) =>
       (ToolStripMenuItem)((ToolStripMenuItem)form.MainMenuStrip.Items[1]).DropDownItems[index];
 
     static string Log(MainForm form) => Ui.Find<TextBox>(form).Text;
