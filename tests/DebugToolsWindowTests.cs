@@ -79,7 +79,9 @@ namespace Tests
         Assert.EndsWith(") VeltelixApp (automatically close in 30 seconds)?", alert);
 
         Tools(form, 0).PerformClick();
-        ((ToolStripMenuItem)form.MainMenuStrip.Items[1]).ShowDropDown();
+        var tools = (ToolStripMenuItem)form.MainMenuStrip.Items[1];
+        tools.ShowDropDown();
+        tools.HideDropDown();
         Assert.Equal("Start &Remote Debug Monitor", Tools(form, 0).Text);
         Assert.NotEqual(0, Tool.Start(Path.Combine(Tool.Out, "VeltelixApp.exe"), "send S1 gone").ExitCodeAfter());
       }
