@@ -57,8 +57,6 @@ namespace App.Internal
         /// </summary>
         public static void ShowConsoleWindow(bool newConsole, string sessionName, string serverId)
         {
-            if (newConsole)
-                new ConsoleHost(true);
             console = new ConsoleSession(serverId == null ? sessionName : sessionName + "@" + serverId);
             console.yasm();
             Console.WriteLine("Remote Debug Monitor joined session '{0}'.", sessionName);
