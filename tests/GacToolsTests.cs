@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using AssemblyCache.Internal;
 using Xunit;
@@ -26,23 +27,28 @@ namespace Tests
     }
 
     [Fact]
-    public void WindowListsPresentFilesAndCommitsCheckedItems()
+    public void WindowListsEachRuntimesFilesAndCommitsCheckedItems()
     {
       string dir = Tool.TempDir();
-      string dll = Tool.StrongNamed(dir, "VELTELIX.Wpf.dll");
+      string dll = Tool.StrongNamed(dir, "VELTELIX.Base.dll");
+      File.Copy(dll, Path.Combine(dir, "VELTELIX.Wpf.dll"));
       File.Copy(dll, Path.Combine(dir, "Other.dll"));
-      var installer = new GacInstaller(dir, null);
-      var runtimes = new ComboBox();
-      var list = new CheckedListBox();
-      Assert.True(installer.Initialize(runtimes, list));
-      // The record holds only the 4.0 runtime, so every present candidate, WPF too, is listed.
-      Assert.Equal(new object[] { ".NET 4.0 Runtime (4.0, 4.5)" }, runtimes.Items.Cast());
-      Assert.Equal("VELTELIX.Wpf.dll", list.Items[0].ToString());
-      Assert.Single(list.Items);
-      Assert.False(list.GetItemChecked(0));
-
       using (var ui = new Ui())
       {
+        var installer = new GacInstaller(dir, null);
+        var runtimes = new ComboBox();
+        var list = new CheckedListBox();
+        Assert.True(installer.Initialize(runtimes, list));
+        // 2.0 lists the files that are not WPF, 4.0 only the WPF one.
+        Assert.Equal(new object[] { ".NET 2.0 Runtime (2.0, 3.0, 3.5)", ".NET 4.0 Runtime (4.0, 4.5)" }, runtimes.Items.Cast());
+        Assert.Equal(new object[] { "VELTELIX.Base.dll" }, list.Items.Cast<object>().Select(i => i.ToString()));
+        runtimes.SelectedIndex = 1;
+        installer.BeginRefresh();
+        Assert.Equal(new object[] { "VELTELIX.Wpf.dll" }, list.Items.Cast<object>().Select(i => i.ToString()));
+        runtimes.SelectedIndex = 0;
+        installer.BeginRefresh();
+        Assert.False(list.GetItemChecked(0));
+
         list.SetItemChecked(0, true);
         installer.ApplyGacChanges(null);
         Assert.Equal("true", InGac(dll));
@@ -55,6 +61,18 @@ namespace Tests
         Assert.Equal("false", InGac(dll));
         Assert.Equal(2, ui.Messages.Count);
         Assert.Contains("GAC Tools: Successfully added/removed", ui.Messages[1]);
+      }
+    }
+
+    [Fact]
+    public void WindowCancelClosesIt()
+    {
+      using (new Ui())
+      using (var form = new GacToolsForm())
+      {
+        form.Show();
+        Ui.Find<Button>(form, "Cancel").PerformClick();
+        Assert.True(form.IsDisposed);
       }
     }
 

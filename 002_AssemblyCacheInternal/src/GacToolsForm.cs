@@ -72,6 +72,7 @@ namespace AssemblyCache.Internal
             btnCancel.Location = new Point(216, 236);
             btnCancel.Size = new Size(75, 23);
             btnCancel.Text = "Cancel";
+            btnCancel.Click += delegate { Close(); };
             btnApply.Location = new Point(297, 236);
             btnApply.Size = new Size(75, 23);
             btnApply.Text = "&Apply";
