@@ -106,6 +106,7 @@ namespace Tests
       int port = new Random().Next(20000, 40000);
       Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port + "/");
       string[] filled = null;
+      string shown = null;
       using (Process service = Tool.Start(Path.Combine(Tool.Out, "ContactService.exe"), port + " " + store))
       using (var ui = new Ui(dialog =>
       {
@@ -115,6 +116,8 @@ namespace Tests
             Func<string, TextBox> box = name => Ui.Find<TextBox>(dialog, name);
             filled = new[] { box("txtEmail").Text, box("txtName").Text, Ui.Find<ListBox>(dialog).Items.Count.ToString() };
             if (filled[2] == "0") { dialog.Close(); return; }
+            ListBox files = Ui.Find<ListBox>(dialog);
+            shown = files.GetItemText(files.Items[0]);
             box("txtEmail").Text = "not an address";
             Click(dialog, "Send");
             box("txtEmail").Text = "ann@example.com";
@@ -124,6 +127,8 @@ namespace Tests
             box("txtName").Text = "";
             Click(dialog, "Send");
             box("txtName").Text = "Ann";
+            box("txtPhone").Text = "555-0100";
+            box("txtOrderNo").Text = "";
             Click(dialog, "Send");
             box("txtSubject").Text = "Help";
             box("txtMsg").Text = "It broke.";
@@ -138,6 +143,7 @@ namespace Tests
         using (MainForm form = Open())
           Tools(form, 4).PerformClick();
         Assert.Equal(new[] { "1" }, filled.Skip(2));
+        Assert.Equal(package, shown);
         Assert.Equal(new[] {
           "EO Debug Tools: Debug files packaged saved to file: " + package + ". Do you want to send this file to Contoso Software?",
           "Contact Us: Please enter a valid email address.",
@@ -146,7 +152,7 @@ namespace Tests
           "Contact Us: Please enter a subject.",
           "Contact Us: The message was sucessfully sent. Please check your email for further instructions." }, ui.Messages);
         string sent = Directory.GetDirectories(store).Single();
-        Assert.Equal("Email: ann@example.com\nSubject: Help (Debug Tools)\nName: Ann\nPhone: \nOrder: \nMessage: It broke.\n",
+        Assert.Equal("Email: ann@example.com\nSubject: Help (Debug Tools)\nName: Ann\nPhone: 555-0100\nOrder: \nMessage: It broke.\n",
           File.ReadAllText(Path.Combine(sent, "message.txt")));
         using (var zip = ZipFile.OpenRead(Path.Combine(sent, "contact.eoddf")))
           Assert.NotNull(zip.GetEntry("Runtime.log"));

@@ -14,12 +14,26 @@ namespace Tests
     static Tool() =>
       Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Out, "../stubs/registry"));
 
-    public static Process Start(string file, string arguments, string workDir = null) =>
-      Process.Start(new ProcessStartInfo(file, arguments)
+    // The process ends when it is disposed, also when a test fails.
+    public static Process Start(string file, string arguments, string workDir = null)
+    {
+      var process = new Ended { StartInfo = new ProcessStartInfo(file, arguments)
       {
         UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true,
         WorkingDirectory = workDir ?? Out,
-      });
+      } };
+      process.Start();
+      return process;
+    }
+
+    sealed class Ended : Process
+    {
+      protected override void Dispose(bool disposing)
+      {
+        try { if (!HasExited) Kill(); } catch (SystemException) { }
+        base.Dispose(disposing);
+      }
+    }
 
     public static string Run(string file, string arguments, string workDir = null, string input = null)
     {

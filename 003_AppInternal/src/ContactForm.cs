@@ -389,6 +389,7 @@ namespace App.Internal
 			// 
 			lstFiles.Anchor = ((AnchorStyles)(((AnchorStyles.Bottom | AnchorStyles.Left) | AnchorStyles.Right)));
 			lstFiles.FormattingEnabled = true;
+			lstFiles.DisplayMember = "FilePath";
 			lstFiles.Location = new System.Drawing.Point(16, 352);
 			lstFiles.Name = "lstFiles";
 			lstFiles.Size = new System.Drawing.Size(679, 95);
