@@ -114,9 +114,9 @@ namespace Tests
           Ui.Later(dialog, delegate
           {
             Func<string, TextBox> box = name => Ui.Find<TextBox>(dialog, name);
-            filled = new[] { box("txtEmail").Text, box("txtName").Text, Ui.Find<ListBox>(dialog).Items.Count.ToString() };
-            if (filled[2] == "0") { dialog.Close(); return; }
             ListBox files = Ui.Find<ListBox>(dialog);
+            filled = new[] { box("txtEmail").Text, box("txtName").Text, files.Items.Count.ToString() };
+            if (filled[2] == "0") { dialog.Close(); return; }
             shown = files.GetItemText(files.Items[0]);
             box("txtEmail").Text = "not an address";
             Click(dialog, "Send");
@@ -156,7 +156,6 @@ namespace Tests
           File.ReadAllText(Path.Combine(sent, "message.txt")));
         using (var zip = ZipFile.OpenRead(Path.Combine(sent, "contact.eoddf")))
           Assert.NotNull(zip.GetEntry("Runtime.log"));
-        service.Kill();
 
         // The next window reads the saved contact details back.
         ui.Yes = false;
