@@ -162,6 +162,12 @@ namespace Tests
         using (MainForm form = Open())
           ContactForm.ShowContactForm(form, null, null);
         Assert.Equal(new[] { "ann@example.com", "Ann", "0" }, filled);
+
+        // Saved settings without contact details leave the boxes empty.
+        File.WriteAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EO.Total", "DebugTools.xml"), "<DebugTools />");
+        using (MainForm form = Open())
+          ContactForm.ShowContactForm(form, null, null);
+        Assert.Equal(new[] { "", "", "0" }, filled);
       }
     }
   }

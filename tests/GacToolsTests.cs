@@ -27,6 +27,24 @@ namespace Tests
     }
 
     [Fact]
+    public void SettingAllWithoutAWindowReportsAFailingFileAndGoesOn()
+    {
+      string dir = Tool.TempDir();
+      string dll = Tool.StrongNamed(dir, "VELTELIX.Pdf.dll");
+      Tool.Run("mcs", "-t:library -out:VELTELIX.Base.dll a.cs", dir);
+      using (var ui = new Ui())
+      {
+        var installer = new GacInstaller(dir, null);
+        Assert.True(installer.Initialize(null, null));
+        installer.SetAllChecked(true);
+        Assert.Equal(new[] { "GAC Tools: Failed to add VELTELIX.Base.dll to the GAC." }, ui.Messages);
+        Assert.Equal("true", InGac(dll));
+        installer.SetAllChecked(false);
+        Assert.Equal("false", InGac(dll));
+      }
+    }
+
+    [Fact]
     public void WindowListsEachRuntimesFilesAndCommitsCheckedItems()
     {
       string dir = Tool.TempDir();

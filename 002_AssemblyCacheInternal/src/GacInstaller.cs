@@ -103,11 +103,10 @@ namespace AssemblyCache.Internal
                     while (i < items.Length)
                     {
                         ManagedAssemblyItem item = (ManagedAssemblyItem)items[i];
-                        // WPF items are always queried against 4.0. The flag is reset after the
-                        // loop even when an item throws, because the empty catch lets execution
-                        // continue.
+                        // WPF items are always queried against 4.0. An item that throws shows its
+                        // error and the loop goes on with the next one.
                         forceNet40 = item.IsWpf;
-                        item.RefreshChecked();
+                        RunSafe(delegate (Object state) { item.RefreshChecked(); });
                         i++;
                     }
                 }
@@ -250,9 +249,11 @@ namespace AssemblyCache.Internal
                 {
                     ManagedAssemblyItem item = (ManagedAssemblyItem)items[i];
                     // Same per-item override as in Initialize, so a WPF item is installed or
-                    // removed with the 4.0 tool.
+                    // removed with the 4.0 tool. As in the list, only files present are set, and a
+                    // failing item shows its error and the loop goes on.
                     forceNet40 = item.IsWpf;
-                    item.SetChecked(isChecked);
+                    if (File.Exists(item.FullPath))
+                        RunSafe(delegate (Object state) { item.SetChecked(isChecked); });
                     i++;
                 }
             }
@@ -384,13 +385,16 @@ namespace AssemblyCache.Internal
             }
             protected override void SetInstalled(bool installed)
             {
+                // A tool that reports failure throws, so isChecked keeps the old state.
                 if (installed)
                 {
-                    GacUtilRunner.InstallToGac(FullPath, Owner.UseNet20);
+                    if (!GacUtilRunner.InstallToGac(FullPath, Owner.UseNet20))
+                        throw new Exception("Failed to add " + FileName + " to the GAC.");
                 }
                 else
                 {
-                    GacUtilRunner.UninstallFromGac(FullPath, Owner.UseNet20);
+                    if (!GacUtilRunner.UninstallFromGac(FullPath, Owner.UseNet20))
+                        throw new Exception("Failed to remove " + FileName + " from the GAC.");
                 }
             }
         }
@@ -413,6 +417,8 @@ namespace AssemblyCache.Internal
             }
             public static bool IsInGac(AssemblyName name, bool useNet20)
             {
+                // A file whose name could not be read is not in the GAC.
+                if (name == null) return false;
                 String displayName = name.ToString();
                 return RunGacUtil(String.Format("/l \"{0}\"", displayName), useNet20);
             }
@@ -493,14 +499,14 @@ namespace AssemblyCache.Internal
             }
             static void ExtractResource(String resourceName, String targetPath)
             {
-                Stream stream = typeof(GacToolsForm).Assembly.GetManifestResourceStream("GacTools." + resourceName);
+                using Stream stream = typeof(GacToolsForm).Assembly.GetManifestResourceStream("GacTools." + resourceName);
                 byte[] data = new byte[stream.Length];
                 stream.Read(data, 0, data.Length);
                 File.WriteAllBytes(targetPath, data);
             }
             static void RunProcess(String fileName, String arguments, String workingDirectory, TextWriter output, TextWriter error)
             {
-                Process process = new Process();
+                using Process process = new Process();
                 // Standard error is redirected for every tool except one whose path contains
                 // "ildasm.exe". For that tool the error text stays empty unless the exit code is
                 // nonzero.

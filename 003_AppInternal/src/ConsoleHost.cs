@@ -54,18 +54,23 @@ namespace App.Internal
             return hasConsole;
         }
 
+        // True only when this instance attached or allocated a console, which Dispose frees.
+        bool attached;
+
         public ConsoleHost(bool hide)
         {
             if (hide)
             {
-                if (TryAttachConsole())
+                attached = TryAttachConsole();
+                if (attached)
                     ResourceTracker.Current.Track(this, ResourceTracker.TrackMode.OnExit);
             }
         }
 
         public void Dispose()
         {
-            FreeConsole();
+            if (attached)
+                FreeConsole();
         }
     }
 }

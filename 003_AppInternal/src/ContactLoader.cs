@@ -33,6 +33,7 @@ namespace App.Internal
             // LocalName ignores any namespace prefix on the root element.
             if (rootEl.LocalName != "DebugTools") return;
             XmlElement configEl = rootEl["ContactUs"];
+            if (configEl == null) return;
             Contact.Name = configEl.GetAttribute("name");
             Contact.PhoneNumber = configEl.GetAttribute("phoneNo");
             Contact.Email = configEl.GetAttribute("email");

@@ -52,7 +52,7 @@ namespace App.Internal {
         /// </summary>
         public void PromptSendFile(string event_name, string file_path) {
             string buf = string.Format("{0} saved to file: {1}.", event_name, file_path);
-            AppendLog(buf);
+            AppendLog("{0}", buf);
             bool yes = System.Windows.Forms.MessageBox.Show(this, buf + " Do you want to send this file to Contoso Software?", this.Text, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
             if (!yes)
                 return;

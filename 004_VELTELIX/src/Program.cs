@@ -10,17 +10,19 @@ namespace VELTELIX
     {
       // Starts true, so an option other than /i, /u or /l prints "true".
       bool ret = true;
-      // Expects args[0] as the option and args[1] as the file or assembly name.
-      switch(args[0].ToLower())
+      // Expects args[0] as the option and args[1] as the file or assembly name; a missing name
+      // makes the option fail, and no option at all counts as another option.
+      string name = args.Length > 1 ? args[1] : null;
+      switch(args.Length > 0 ? args[0].ToLower() : null)
       {
         case "/i":
-          ret = GACInstall(args[1], true);
+          ret = GACInstall(name, true);
           break;
         case "/u":
-          ret = GACInstall(args[1], false);
+          ret = GACInstall(name, false);
           break;
         case "/l":
-          ret = IsInGAC(args[1]);
+          ret = IsInGAC(name);
           break;
       }
 
