@@ -3,6 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using App.Internal;
 using Xunit;
@@ -105,6 +108,10 @@ namespace Tests
       string store = Tool.TempDir(), package = Path.Combine(Tool.TempDir(), "contact.eoddf");
       int port = new Random().Next(20000, 40000);
       Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port + "/");
+      // The message goes over https to the stand-in, whose own certificate is trusted here.
+      string standIn = new X509Certificate2(Path.Combine(Tool.Out, "ContactService.crt")).GetCertHashString();
+      ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, errors) =>
+        errors == SslPolicyErrors.None || certificate.GetCertHashString() == standIn;
       string[] filled = null;
       string shown = null;
       using (Process service = Tool.Start(Path.Combine(Tool.Out, "ContactService.exe"), port + " " + store))
@@ -133,6 +140,7 @@ namespace Tests
             box("txtSubject").Text = "Help";
             box("txtMsg").Text = "It broke.";
             Click(dialog, "Send");
+            dialog.Close();
           });
         else if (!(dialog is SendMessageForm))
           Ui.SaveAs(dialog, package);

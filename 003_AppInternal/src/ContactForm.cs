@@ -154,7 +154,7 @@ namespace App.Internal
 					w.Write(data);
 				}
 				w.Flush();
-				string ret = SendMessageForm.SendMessage(this, "http://api.vendor.example/CRM/Contact", stream.ToArray());
+				string ret = SendMessageForm.SendMessage(this, "https://api.vendor.example/CRM/Contact", stream.ToArray());
 				// Success is only the exact reply "OK" with its quotes; a null reply leaves the
 				// form open with no message.
 				bool ok = ret == "\"OK\"";

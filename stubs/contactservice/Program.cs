@@ -1,12 +1,16 @@
-// Stand-in for the vendor's contact service, http://api.vendor.example/CRM/Contact: a small HTTP
-// server on 127.0.0.1 that Debug Tools reaches through http_proxy=http://127.0.0.1:PORT/. It reads
-// the posted payload in the order ContactForm writes it, stores the message and its attachments in
-// a folder of their own under FOLDER, and answers "OK" with its quotes; a payload it can't read gets
-// 400 and the reason. Usage: ContactService PORT FOLDER
+// Stand-in for the vendor's contact service, https://api.vendor.example/CRM/Contact: a small HTTPS
+// server on 127.0.0.1 that Debug Tools reaches through http_proxy=http://127.0.0.1:PORT/, which
+// opens each connection with CONNECT; it answers as api.vendor.example with its own self-signed
+// certificate (ContactService.pfx beside it, ContactService.crt to trust) and refuses plain http.
+// It reads the posted payload in the order ContactForm writes it, stores the message and its
+// attachments in a folder of their own under FOLDER, and answers "OK" with its quotes; a payload it
+// can't read gets 400 and the reason. Usage: ContactService PORT FOLDER
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 static class Program
@@ -14,15 +18,39 @@ static class Program
     static void Main(string[] args)
     {
         var listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
+        var certificate = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ContactService.pfx"), "");
         listener.Start();
         Console.WriteLine("Contact service listening on 127.0.0.1:{0}, storing in {1}.", args[0], args[1]);
         while (true)
             using (TcpClient client = listener.AcceptTcpClient())
-            using (NetworkStream stream = client.GetStream())
-                Serve(stream, args[1]);
+                try
+                {
+                    using (Stream stream = Tunnel(client.GetStream(), certificate))
+                        if (stream != null)
+                            Serve(stream, args[1]);
+                }
+                catch (IOException ex)
+                {
+                    // A client that refuses the certificate or drops the connection.
+                    Console.WriteLine("Connection failed: " + ex.Message);
+                }
     }
 
-    static void Serve(NetworkStream stream, string folder)
+    // Answers the proxy's CONNECT and speaks TLS on the tunnel; any other request gets 403 and null.
+    static Stream Tunnel(NetworkStream stream, X509Certificate certificate)
+    {
+        bool connect = ReadLine(stream).StartsWith("CONNECT ");
+        while (ReadLine(stream).Length > 0) { }
+        Write(stream, connect ? "HTTP/1.1 200 Connection established\r\n\r\n"
+            : "HTTP/1.1 403 Forbidden\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
+        if (!connect)
+            return null;
+        var tls = new SslStream(stream);
+        tls.AuthenticateAsServer(certificate);
+        return tls;
+    }
+
+    static void Serve(Stream stream, string folder)
     {
         int length = 0;
         string line;
