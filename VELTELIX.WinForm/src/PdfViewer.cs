@@ -21,10 +21,10 @@ namespace VELTELIX.WinForm {
 		/// <summary>
 		/// Create a new PdfViewer instance.
 		/// </summary>
-		public PdfViewer() : base(iewb.Plugin){
+		public PdfViewer() : base(WebViewHostKind.Plugin){
 			// This is created only after the base constructor has run, and every public member
 			// forwards to it, so it is never null once construction finishes.
-			i_pviewer = new bwin(this);
+			i_pviewer = new InnerPdfViewer(this);
 		}
 
 		/// <summary>
@@ -134,6 +134,6 @@ namespace VELTELIX.WinForm {
 			i_pviewer.ShowUIElement(uiElement,show);
 		}
 
-		bwin i_pviewer;
+		InnerPdfViewer i_pviewer;
 	} //PdfViewer
 } //VELTELIX.WinForm

@@ -12,7 +12,7 @@ using VELTELIX.Base.UI;
 namespace VELTELIX.WebBrowser
 {
     /// <summary>The kind of content a host is made for.</summary>
-    public enum iewb
+    public enum WebViewHostKind
     {
         Browser,
         Plugin
@@ -22,7 +22,7 @@ namespace VELTELIX.WebBrowser
     {
         readonly RichTextBox view = new RichTextBox { Dock = DockStyle.Fill, ReadOnly = true, DetectUrls = true };
 
-        public WebViewHost(iewb kind)
+        public WebViewHost(WebViewHostKind kind)
         {
             view.LinkClicked += delegate(object sender, LinkClickedEventArgs e) { OnLaunchUrl(e.LinkText); };
             Controls.Add(view);

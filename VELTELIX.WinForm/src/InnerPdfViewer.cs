@@ -13,13 +13,13 @@ namespace VELTELIX.Internal {
 	/// The PdfViewer's inner viewer: keeps what is loaded and which UI elements are hidden, and
 	/// drives the host control.
 	/// </summary>
-	internal class bwin {
+	internal class InnerPdfViewer {
 		WebViewHost i_host;
 		string i_emptyHtml = "No PDF file loaded.";
 		string i_url;
 		List<PdfViewerUIElement> i_hidden = new List<PdfViewerUIElement>();
 
-		public bwin(PdfViewer host){
+		public InnerPdfViewer(PdfViewer host){
 			i_host = host;
 			Clear();
 		}
