@@ -112,7 +112,7 @@ namespace Tests
     {
       string file = Path.Combine(Tool.TempDir(), "runtime.log"), shown = null;
       string mark = "mark " + Guid.NewGuid();
-      Logger.jeeq(mark);
+      Logger.Write(mark);
       using (var ui = new Ui(dialog =>
       {
         if (dialog is LogViewerForm)

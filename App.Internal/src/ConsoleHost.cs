@@ -29,9 +29,9 @@ namespace App.Internal
         {
             IntPtr hWnd = GetConsoleWindow();
             // A zero handle means this process has no console yet.
-            bool inCurrentDomain = hWnd == IntPtr.Zero;
+            bool noConsole = hWnd == IntPtr.Zero;
             bool hasConsole = false;
-            if (inCurrentDomain)
+            if (noConsole)
             {
                 // -1 attaches to the parent process's console. If that fails, a new console is
                 // allocated.

@@ -10,8 +10,8 @@ namespace App.Internal
 {
 	public class ContactForm : Form
 	{
-		private string file;
-		private string uri;
+		private string message;
+		private string filePath;
 
 		private class AttachedFile
 		{
@@ -49,15 +49,15 @@ namespace App.Internal
 		private OpenFileDialog dlgOpenFile;
 		private System.ComponentModel.IContainer components = null;
 
-		private ContactForm(string file, string uri)
+		private ContactForm(string message, string filePath)
 		{
 			InitializeComponent();
-			this.file = file;
-			this.uri = uri;
+			this.message = message;
+			this.filePath = filePath;
 		}
-		public static void ShowContactForm(IWin32Window window, string file, string uri)
+		public static void ShowContactForm(IWin32Window window, string message, string filePath)
 		{
-			using (var dlg = new ContactForm(file, uri))
+			using (var dlg = new ContactForm(message, filePath))
 				dlg.ShowDialog(window);
 		}
 
@@ -70,13 +70,13 @@ namespace App.Internal
 			txtPhone.Text = MainForm.settings.Contact.PhoneNumber;
 			txtOrderNo.Text = MainForm.settings.Contact.OrderNumber;
 
-			if (null != file) txtMsg.Text = file;
+			if (null != message) txtMsg.Text = message;
 
-			if (null != uri)
+			if (null != filePath)
 			{
 				try
 				{
-					_AddFile(uri);
+					_AddFile(filePath);
 				}
 				catch (Exception ex)
 				{
@@ -126,7 +126,7 @@ namespace App.Internal
 			}
 
 			// This call is outside the try, so an exception here is not shown by _ShowError.
-			bsfx.sjqv(new VELTELIX.Base.Action(_SaveSettings));
+			SettingsLock.Run(new VELTELIX.Base.Action(_SaveSettings));
 			try
 			{
 				MemoryStream stream = new MemoryStream();
@@ -180,7 +180,7 @@ namespace App.Internal
 			MainForm.settings.Contact.Name = txtName.Text;
 			MainForm.settings.Contact.PhoneNumber = txtPhone.Text;
 			MainForm.settings.Contact.OrderNumber = txtOrderNo.Text;
-			MainForm.settings.bnsi();
+			MainForm.settings.Save();
 		}
 		private void _OnCancel(object sender, EventArgs e)
 		{

@@ -43,7 +43,7 @@ namespace App.Internal
         private string filePath;
 
         /// <summary>Saves the contact info to the file, in the form the constructor reads.</summary>
-        public void bnsi()
+        public void Save()
         {
             var doc = new XmlDocument();
             XmlElement configEl = doc.CreateElement("ContactUs");

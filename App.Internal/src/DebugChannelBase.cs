@@ -47,11 +47,6 @@ namespace App.Internal
             }
         }
 
-        public static string sbdx()
-        {
-            return GetDebugData();
-        }
-
         public virtual void PostMessage(string message)
         {
         }
@@ -61,14 +56,14 @@ namespace App.Internal
             PostMessage(message);
         }
 
-        public void yasm()
+        public void Start()
         {
             running = true;
             thread = new Thread(Listen) { IsBackground = true };
             thread.Start();
         }
 
-        public void cqsk()
+        public void Stop()
         {
             if (!running)
                 return;
@@ -127,15 +122,15 @@ namespace App.Internal
     {
         public EventHub(string name) : base(name)
         {
-            yasm();
+            Start();
         }
 
         protected override void OnMessage(string message, TextWriter reply)
         {
-            OnRequest(new Subscriptions<T, object>.ongp(reply), new DispatchBase<T>.uybz(message));
+            OnRequest(new Subscriptions<T, object>.Requester(reply), new DispatchBase<T>.Request(message));
         }
 
-        protected virtual void OnRequest(Subscriptions<T, object>.ongp subscription, DispatchBase<T>.uybz msg)
+        protected virtual void OnRequest(Subscriptions<T, object>.Requester subscription, DispatchBase<T>.Request msg)
         {
         }
     }
@@ -143,16 +138,16 @@ namespace App.Internal
     public static class Subscriptions<T, TState> where T : struct
     {
         /// <summary>The requester's side of one request, which a reply goes back to.</summary>
-        public class ongp
+        public class Requester
         {
             readonly TextWriter reply;
 
-            public ongp(TextWriter reply)
+            public Requester(TextWriter reply)
             {
                 this.reply = reply;
             }
 
-            public void aite(DispatchBase<T>.uyca message)
+            public void Send(DispatchBase<T>.Response message)
             {
                 reply.WriteLine(message.Kind);
             }
@@ -162,11 +157,11 @@ namespace App.Internal
     public static class DispatchBase<T> where T : struct
     {
         /// <summary>A request: "Kind&lt;TAB&gt;process id&lt;TAB&gt;application name".</summary>
-        public class uybz
+        public class Request
         {
             readonly string[] fields;
 
-            public uybz(string message)
+            public Request(string message)
             {
                 fields = message.Split('\t');
                 Kind = (T)Enum.Parse(typeof(T), fields[0]);
@@ -174,21 +169,21 @@ namespace App.Internal
 
             public T Kind { get; private set; }
 
-            public int jbqk()
+            public int GetProcessId()
             {
                 return int.Parse(fields[1]);
             }
 
-            public string jbqp()
+            public string GetAppName()
             {
                 return fields[2];
             }
         }
 
         /// <summary>A reply of the given kind.</summary>
-        public class uyca
+        public class Response
         {
-            public uyca(T kind)
+            public Response(T kind)
             {
                 Kind = kind;
             }
@@ -203,7 +198,7 @@ namespace App.Internal
     /// </summary>
     public static class ValueReader<T>
     {
-        public static string sxev(string message)
+        public static string Read(string message)
         {
             string[] fields = message.Split(new[] { '\t' }, 3);
             if (fields.Length < 3)
@@ -226,7 +221,7 @@ namespace App.Internal
     }
 
     /// <summary>A monitor message.</summary>
-    public struct kxcb
+    public struct MonitorMessage
     {
     }
 
@@ -245,8 +240,8 @@ namespace App.Internal
     /// <summary>The named event that marks a running remote debug monitor.</summary>
     public class NativeHandleBase
     {
-        protected static IntPtr rgtt;
-        protected static string rgts = "VELTELIX.RemoteDebugMonitor";
+        protected static IntPtr eventHandle;
+        protected static string eventName = "VELTELIX.RemoteDebugMonitor";
     }
 
     public static class NativeHelper
@@ -259,7 +254,7 @@ namespace App.Internal
             public bool bInheritHandle;
         }
 
-        public static void cqrx(ref NativeInfo info)
+        public static void Initialize(ref NativeInfo info)
         {
             info.nLength = Marshal.SizeOf(typeof(NativeInfo));
         }
@@ -268,9 +263,9 @@ namespace App.Internal
     public static class NativeWait
     {
         [DllImport("kernel32.dll", EntryPoint = "CreateEventW", CharSet = CharSet.Unicode, SetLastError = true)]
-        public static extern IntPtr jqce(ref NativeHelper.NativeInfo info, bool manualReset, bool initialState, string name);
+        public static extern IntPtr CreateEvent(ref NativeHelper.NativeInfo info, bool manualReset, bool initialState, string name);
 
         [DllImport("kernel32.dll", EntryPoint = "CloseHandle", SetLastError = true)]
-        public static extern bool jqbt(IntPtr handle);
+        public static extern bool CloseHandle(IntPtr handle);
     }
 }

@@ -11,7 +11,7 @@ namespace App.Internal
     /// <summary>
     /// The debug data package (.eoddf): a zip archive of named text entries.
     /// </summary>
-    internal static class YRPT
+    internal static class DebugDataFile
     {
         internal class DebugData
         {
@@ -23,13 +23,13 @@ namespace App.Internal
             }
         }
 
-        internal class YRPTPackage
+        internal class Package
         {
             readonly List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
 
-            public static YRPTPackage AddSnapshot(DebugData data)
+            public static Package AddSnapshot(DebugData data)
             {
-                var package = new YRPTPackage();
+                var package = new Package();
                 package.Add("DebugData.txt", data.Text);
                 return package;
             }
@@ -49,21 +49,21 @@ namespace App.Internal
         }
     }
 
-    internal static class ntom
+    internal static class DebugCapture
     {
-        /// <summary>A captured debug session: xucs holds its debug data.</summary>
-        internal class ntoo
+        /// <summary>A captured debug session: Data holds its debug data.</summary>
+        internal class Session
         {
-            public string xucs;
+            public string Data;
         }
     }
 
-    internal static class bslu
+    internal static class DebugCaptureSaver
     {
         /// <summary>
         /// Saves the captured data as a package to a file the user chooses, then offers to send it.
         /// </summary>
-        public static void tebf(ntom.ntoo capture)
+        public static void Save(DebugCapture.Session capture)
         {
             MainForm owner = Application.OpenForms.OfType<MainForm>().First();
             using (var dialog = new SaveFileDialog { DefaultExt = "eoddf", FileName = "DebugData.eoddf",
@@ -71,7 +71,7 @@ namespace App.Internal
             {
                 if (dialog.ShowDialog(owner) != DialogResult.OK)
                     return;
-                YRPT.YRPTPackage.AddSnapshot(new YRPT.DebugData(capture.xucs)).SaveAs(dialog.FileName);
+                DebugDataFile.Package.AddSnapshot(new DebugDataFile.DebugData(capture.Data)).SaveAs(dialog.FileName);
                 owner.PromptSendFile("Debug information", dialog.FileName);
             }
         }

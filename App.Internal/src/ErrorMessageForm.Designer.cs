@@ -8,14 +8,9 @@ namespace App.Internal
 	{
 		protected override void Dispose(bool disposing)
 		{
-			bool flag = disposing;
-			if (flag)
+			if (disposing && components != null)
 			{
-				bool flag2 = components != null;
-				if (flag2)
-				{
-					components.Dispose();
-				}
+				components.Dispose();
 			}
 			base.Dispose(disposing);
 		}

@@ -9,13 +9,13 @@ namespace App.Internal
 			InitializeComponent();
 		}
 
-		public static void ShowMessage(IWin32Window ae, string af)
+		public static void ShowMessage(IWin32Window owner, string message)
 		{
 			// ShowDialog forms aren't disposed on close, so using disposes this one.
 			using (ErrorMessageForm form = new ErrorMessageForm())
 			{
-				form.txtMsg.Text = af;
-				form.ShowDialog(ae);
+				form.txtMsg.Text = message;
+				form.ShowDialog(owner);
 			}
 		}
 	}

@@ -155,7 +155,7 @@ namespace App.Internal
 
         try
         {
-          Module.Initlaize();
+          Module.Initialize();
           Application.Run(new MainForm());
         }
         catch (Exception ex)
@@ -167,7 +167,7 @@ namespace App.Internal
       {
         // Set up before any command runs so that Console output has a console to reach. It is
         // disposed in the finally block.
-        ConsoleHost cwm = new ConsoleHost(true);
+        ConsoleHost consoleHost = new ConsoleHost(true);
         try
         {
           switch (CommandLine.Command)
@@ -196,8 +196,8 @@ namespace App.Internal
         }
         finally
         {
-          if (cwm!=null)
-              cwm.Dispose();
+          if (consoleHost!=null)
+              consoleHost.Dispose();
         }
       }
     }
@@ -216,12 +216,8 @@ namespace App.Internal
         return;
       }
 
-      Module.Initlaize();
-      YRPT.DebugData debugData;
-      debugData = new YRPT.DebugData(debugInfo);
-      YRPT.YRPTPackage yrptPack;
-      yrptPack = YRPT.YRPTPackage.AddSnapshot(debugData);
-      yrptPack.SaveAs(fileName);
+      Module.Initialize();
+      DebugDataFile.Package.AddSnapshot(new DebugDataFile.DebugData(debugInfo)).SaveAs(fileName);
       Console.WriteLine(string.Format("Debug information saved to '{0}'.", fileName));
     }
 

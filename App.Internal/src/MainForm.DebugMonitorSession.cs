@@ -11,10 +11,10 @@ namespace App.Internal {
 
             private MainForm owner;
 
-            public DebugMonitorSession(MainForm _this, string pipe_name)
+            public DebugMonitorSession(MainForm owner, string pipe_name)
                 : base(pipe_name) {
 
-                this.owner = _this;
+                this.owner = owner;
             }
 
             /// <summary>
@@ -24,11 +24,11 @@ namespace App.Internal {
             public override void PostMessage(string message) {
                 try {
                     owner.syncContext.Post(delegate(object args) {
-                        owner.AppendLog("Remote Debug Monitor - {0}", ValueReader<ValueSource<kxcb>>.sxev(message));
+                        owner.AppendLog("Remote Debug Monitor - {0}", ValueReader<ValueSource<MonitorMessage>>.Read(message));
                     }, null);
                 }
                 catch (Exception ex) {
-                    Logger.jeeq(ex.ToString());
+                    Logger.Write(ex.ToString());
                 }
             }
 

@@ -21,29 +21,29 @@ namespace App.Internal {
 
             public static void Start(System.Windows.Forms.IWin32Window parent_form, bool show_alert) {
                 NativeHelper.NativeInfo info;
-                // A non-zero rgtt means the monitor is already running, so a second Start keeps
+                // A non-zero eventHandle means the monitor is already running, so a second Start keeps
                 // the first parent window, context and channel.
-                if (rgtt != IntPtr.Zero)
+                if (eventHandle != IntPtr.Zero)
                     return;
                 parentWindow = parent_form;
                 syncContext = System.Threading.SynchronizationContext.Current;
 
                 info = new NativeHelper.NativeInfo();
-                NativeHelper.cqrx(ref info);
+                NativeHelper.Initialize(ref info);
                 showAlert = show_alert;
-                rgtt = NativeWait.jqce(ref info, true, false, rgts);
+                eventHandle = NativeWait.CreateEvent(ref info, true, false, eventName);
                 channel = new AlertChannel();
             }
 
             public static void Stop() {
                 // Calling Stop before Start, or calling it twice, does nothing.
-                if (rgtt == IntPtr.Zero)
+                if (eventHandle == IntPtr.Zero)
                     return;
 
-                NativeWait.jqbt(rgtt);
-                // Clearing rgtt here is what lets a later Start run again.
-                rgtt = IntPtr.Zero;
-                channel.cqsk();
+                NativeWait.CloseHandle(eventHandle);
+                // Clearing eventHandle here is what lets a later Start run again.
+                eventHandle = IntPtr.Zero;
+                channel.Stop();
                 channel = null;
             }
 
@@ -54,7 +54,7 @@ namespace App.Internal {
             public static void ShowAlert(int pid, string app_name) {
                 if (showAlert)
                 {
-                    Logger.jeeq("Display RDMAlert, PID({0}), {1}", pid, app_name);
+                    Logger.Write("Display RDMAlert, PID({0}), {1}", pid, app_name);
                     // The dialog is modal to parentWindow, the form given to Start.
                     using (CountdownAlertForm dialog = new CountdownAlertForm(pid, app_name))
                         dialog.ShowDialog(parentWindow);
@@ -68,19 +68,19 @@ namespace App.Internal {
 
             private class AlertChannel : EventHub<AlertKind> {
                 public AlertChannel()
-                    : base(AppInfo.orup()) {
+                    : base(AppInfo.GetAlertChannelName()) {
                 }
 
                 /// <summary>
                 /// A Show request is answered on the window's thread, after its alert closes.
                 /// </summary>
-                protected override void OnRequest(Subscriptions<AlertKind, object>.ongp subscription, DispatchBase<AlertKind>.uybz msg) {
+                protected override void OnRequest(Subscriptions<AlertKind, object>.Requester subscription, DispatchBase<AlertKind>.Request msg) {
                     if (msg.Kind == AlertKind.Show)
                         syncContext.Post(new AlertSubscriber(subscription, msg).DispatchAlert, null);
                 }
 
                 private class AlertSubscriber {
-                    Subscriptions<AlertKind, object>.ongp subscription;
+                    Subscriptions<AlertKind, object>.Requester subscription;
                     int processId;
                     string appName;
 
@@ -88,10 +88,10 @@ namespace App.Internal {
                     /// Keeps the process id and app name from the message so the alert can show
                     /// them when dispatched.
                     /// </summary>
-                    public AlertSubscriber(Subscriptions<AlertKind, object>.ongp _this, DispatchBase<AlertKind>.uybz msg) {
-                        this.subscription = _this;
-                        this.processId = msg.jbqk();
-                        this.appName = msg.jbqp();
+                    public AlertSubscriber(Subscriptions<AlertKind, object>.Requester subscription, DispatchBase<AlertKind>.Request msg) {
+                        this.subscription = subscription;
+                        this.processId = msg.GetProcessId();
+                        this.appName = msg.GetAppName();
                     }
 
                     /// <summary>
@@ -99,11 +99,11 @@ namespace App.Internal {
                     /// even when alerts are off.
                     /// </summary>
                     public void DispatchAlert(object state) {
-                        DispatchBase<AlertKind>.uyca reply;
+                        DispatchBase<AlertKind>.Response reply;
                         MainForm.RemoteMonitor.ShowAlert(processId, appName);
-                        reply = new DispatchBase<AlertKind>.uyca(AlertKind.Show);
+                        reply = new DispatchBase<AlertKind>.Response(AlertKind.Show);
 
-                        subscription.aite(reply);
+                        subscription.Send(reply);
                     }
 
                 }

@@ -20,7 +20,7 @@ namespace App.Internal {
             Directory.CreateDirectory(my_app_dir);
             string file_path = Path.Combine(my_app_dir, "DebugTools.xml");
 
-            bsfx.sjqv(delegate() {
+            SettingsLock.Run(delegate() {
                 // settings is static, so every form shares it, and the last MainForm built
                 // replaces it.
                 settings = new ContactLoader(file_path);
@@ -28,20 +28,20 @@ namespace App.Internal {
         }
 
         /// <summary>
-        /// Runs ah and shows any exception in an error dialog instead of letting it escape.
+        /// Runs action and shows any exception in an error dialog instead of letting it escape.
         /// </summary>
-        public void RunWithErrorReport(VELTELIX.Base.Action ah, string ai = null) {
+        public void RunWithErrorReport(VELTELIX.Base.Action action, string message = null) {
             try {
-                ah();
+                action();
             }
             catch (Exception ex) {
-                if (ai == null)
-                    ai = "An exception has occurred.";
-                // For example, a null ai gives "An exception has occurred.", then a line break,
-                // then the full exception text.
-                ai = ai + "\r\n" + ex.ToString();
+                if (message == null)
+                    message = "An exception has occurred.";
+                // For example, a null message gives "An exception has occurred.", then a line
+                // break, then the full exception text.
+                message = message + "\r\n" + ex.ToString();
 
-                ErrorMessageForm.ShowMessage(this, ai);
+                ErrorMessageForm.ShowMessage(this, message);
 
             }
         }
@@ -81,7 +81,7 @@ namespace App.Internal {
             // Captured here on the UI thread; sessions that post log lines can only start later
             // from the menu.
             syncContext = System.Threading.SynchronizationContext.Current;
-            this.AppendLog("EO Debug Tools {0}", AppInfo.orud(true));
+            this.AppendLog("EO Debug Tools {0}", AppInfo.GetVersion(true));
         }
 
         private void mnuTools_DropDownOpening(object sender, EventArgs e) {
@@ -101,7 +101,7 @@ namespace App.Internal {
                     return;
 
                 monitorSession = new DebugMonitorSession(this, pipe_name);
-                monitorSession.yasm();
+                monitorSession.Start();
 
                 bool show_alert = false;
                 // Alerts are on whenever the showalert switch is present, whatever its value.
@@ -114,22 +114,22 @@ namespace App.Internal {
                 // Stopped in the reverse order of starting. monitorSession is cleared last so the
                 // next click starts a new session.
                 RemoteMonitor.Stop();
-                monitorSession.cqsk();
+                monitorSession.Stop();
                 monitorSession = null;
             }
         }
 
         private void mnuCaptureDump_Click(object sender, EventArgs e) {
-            string session = DebugChannelBase.sbdx();
-            // A null session means no process with EO components was found.
-            if (session == null) {
+            string debugData = DebugChannelBase.GetDebugData();
+            // Null debug data means no process with EO components was found.
+            if (debugData == null) {
                 ShowInfo("Can not find any process with EO components running.");
                 return;
             }
 
             this.RunWithErrorReport(
                 delegate() {
-                    bslu.tebf(new ntom.ntoo() { xucs = session });
+                    DebugCaptureSaver.Save(new DebugCapture.Session() { Data = debugData });
                 });
         }
 
@@ -144,7 +144,7 @@ namespace App.Internal {
         }
 
         private void mnuAbout_Click(object sender, EventArgs e) {
-            System.Windows.Forms.MessageBox.Show(this, "EO Debug Tools " + AppInfo.orud(true), this.Text);
+            System.Windows.Forms.MessageBox.Show(this, "EO Debug Tools " + AppInfo.GetVersion(true), this.Text);
         }
 
         private void mnuCustomTest_Click(object sender, EventArgs e) {
@@ -167,17 +167,17 @@ namespace App.Internal {
             if (saveFileDialog1.ShowDialog(this) != System.Windows.Forms.DialogResult.OK)
                 return;
 
-            ybws abc = null;
+            PackagedFiles packaged = null;
             this.RunWithErrorReport(delegate() {
-                abc = Launcher.tdbs(settings, this.saveFileDialog1.FileName);
+                packaged = Launcher.PackageDebugFiles(settings, this.saveFileDialog1.FileName);
             }, null);
 
-            // abc stays null if packaging threw, since RunWithErrorReport already reported it, so
+            // packaged stays null if packaging threw, since RunWithErrorReport already reported it, so
             // no send prompt appears.
-            if (abc == null)
+            if (packaged == null)
                 return;
 
-            this.PromptSendFile("Debug files packaged", abc.tdbv);
+            this.PromptSendFile("Debug files packaged", packaged.FilePath);
         }
 
         internal static ContactLoader settings;

@@ -14,7 +14,7 @@ namespace App.Internal
         /// </summary>
         public static string GetOrCreateId()
         {
-            bsfx.sjqv(delegate
+            SettingsLock.Run(delegate
             {
                 if (File.Exists(IdPath))
                     return;
@@ -27,7 +27,7 @@ namespace App.Internal
         /// <summary>
         /// The version text: full gives all four parts, else major.minor.
         /// </summary>
-        public static string orud(bool full)
+        public static string GetVersion(bool full)
         {
             Version version = Assembly.GetExecutingAssembly().GetName().Version;
             return full ? version.ToString() : version.ToString(2);
@@ -36,7 +36,7 @@ namespace App.Internal
         /// <summary>
         /// The channel on which VELTELIX processes ask the remote debug monitor for an alert.
         /// </summary>
-        public static string orup()
+        public static string GetAlertChannelName()
         {
             return "VELTELIX.RDMAlert";
         }
@@ -46,9 +46,9 @@ namespace App.Internal
     {
         static DebugChannelBase console;
 
-        public static void Initlaize()
+        public static void Initialize()
         {
-            Logger.jeeq("EO Debug Tools {0} started", AppInfo.orud(true));
+            Logger.Write("EO Debug Tools {0} started", AppInfo.GetVersion(true));
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace App.Internal
         public static void ShowConsoleWindow(bool newConsole, string sessionName, string serverId)
         {
             console = new ConsoleSession(serverId == null ? sessionName : sessionName + "@" + serverId);
-            console.yasm();
+            console.Start();
             Console.WriteLine("Remote Debug Monitor joined session '{0}'.", sessionName);
         }
 
@@ -68,7 +68,7 @@ namespace App.Internal
 
             public override void PostMessage(string message)
             {
-                Console.WriteLine(ValueReader<ValueSource<kxcb>>.sxev(message));
+                Console.WriteLine(ValueReader<ValueSource<MonitorMessage>>.Read(message));
             }
         }
     }
@@ -86,20 +86,20 @@ namespace App.Internal
         /// <summary>
         /// Packages the runtime log, and the debug data where a process runs, into path.
         /// </summary>
-        internal static ybws tdbs(ContactLoader settings, string path)
+        internal static PackagedFiles PackageDebugFiles(ContactLoader settings, string path)
         {
             string debugInfo = DebugChannelBase.GetDebugData();
-            YRPT.YRPTPackage package = debugInfo == null ? new YRPT.YRPTPackage()
-                : YRPT.YRPTPackage.AddSnapshot(new YRPT.DebugData(debugInfo));
+            DebugDataFile.Package package = debugInfo == null ? new DebugDataFile.Package()
+                : DebugDataFile.Package.AddSnapshot(new DebugDataFile.DebugData(debugInfo));
             package.Add("Runtime.log", Runtime.GetLogs());
             package.SaveAs(path);
-            return new ybws { tdbv = path };
+            return new PackagedFiles { FilePath = path };
         }
     }
 
-    /// <summary>What Launcher.tdbs packaged: the saved path.</summary>
-    internal class ybws
+    /// <summary>What Launcher.PackageDebugFiles packaged: the saved path.</summary>
+    internal class PackagedFiles
     {
-        public string tdbv;
+        public string FilePath;
     }
 }

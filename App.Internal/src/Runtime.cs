@@ -81,7 +81,7 @@ namespace App.Internal
         /// <summary>
         /// Appends a line to the runtime log; without args the text is taken as it is.
         /// </summary>
-        public static void jeeq(string format, params object[] args)
+        public static void Write(string format, params object[] args)
         {
             string line = string.Format("{0:yyyy-MM-dd HH:mm:ss} [{1}] {2}{3}", DateTime.Now,
                 System.Diagnostics.Process.GetCurrentProcess().Id,
@@ -99,11 +99,11 @@ namespace App.Internal
     /// <summary>
     /// Settings-file work goes through here, one piece at a time; exceptions reach the caller.
     /// </summary>
-    internal static class bsfx
+    internal static class SettingsLock
     {
         static readonly object sync = new object();
 
-        public static void sjqv(VELTELIX.Base.Action action)
+        public static void Run(VELTELIX.Base.Action action)
         {
             lock (sync)
                 action();

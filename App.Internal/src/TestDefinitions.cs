@@ -22,19 +22,19 @@ namespace App.Internal
     /// </summary>
     public class TestDefinitions
     {
-        public static readonly TestDefinitions[] pfam =
+        public static readonly TestDefinitions[] All =
         {
             new TestDefinitions("CT1", "System Information", delegate(string args, IResultWriter writer)
             {
                 writer.WriteInformation("OS: " + Environment.OSVersion);
                 writer.WriteInformation("CLR: " + Environment.Version + (Type.GetType("Mono.Runtime") != null ? " (Mono)" : ""));
                 writer.WriteInformation("64-bit process: " + Environment.Is64BitProcess);
-                writer.WriteInformation("Debug Tools: " + AppInfo.orud(true));
+                writer.WriteInformation("Debug Tools: " + AppInfo.GetVersion(true));
             }),
             new TestDefinitions("CT2", "Runtime Log", delegate(string args, IResultWriter writer)
             {
                 string text = "Runtime log test " + (string.IsNullOrEmpty(args) ? Guid.NewGuid().ToString("N") : args);
-                Logger.jeeq(text);
+                Logger.Write(text);
                 writer.WriteInformation("Log file: " + Runtime.LogPath);
                 writer.WriteInformation(Runtime.GetLogs().Contains(text) ? "Read back: " + text : "Not found in the log: " + text);
             }),
@@ -54,7 +54,7 @@ namespace App.Internal
         /// <summary>The test with that number, or null.</summary>
         public static TestDefinitions Find(string number)
         {
-            return pfam.FirstOrDefault(test => string.Equals(test.Number, number, StringComparison.OrdinalIgnoreCase));
+            return All.FirstOrDefault(test => string.Equals(test.Number, number, StringComparison.OrdinalIgnoreCase));
         }
 
         public void Run(string args, IResultWriter writer)
@@ -161,7 +161,7 @@ namespace App.Internal
             public string Output;
         }
 
-        public static byte[] cffd(string output)
+        public static byte[] Pack(string output)
         {
             var result = new TestResult { Machine = Environment.MachineName, Time = DateTime.UtcNow, Output = output };
             var stream = new MemoryStream();
@@ -173,7 +173,7 @@ namespace App.Internal
 
     public partial class TestRunnerForm
     {
-        private void mlyz(object sender, EventArgs e)
+        private void runButton_Click(object sender, EventArgs e)
         {
             new ResultDialogRunner
             {
@@ -182,7 +182,7 @@ namespace App.Internal
             }.ShowResults();
         }
 
-        private void igin(object sender, EventArgs e)
+        private void sendButton_Click(object sender, EventArgs e)
         {
             ContactForm.ShowContactForm(this, resultTextBox.Text, null);
         }

@@ -24,9 +24,9 @@ namespace App.Internal
         private CheckedListBox testsListBox;
         private IContainer components = null;
 
-        public TestRunnerForm(MainForm dm)
+        public TestRunnerForm(MainForm owner)
         {
-            mainForm = dm;
+            mainForm = owner;
             InitializeComponent();
         }
 
@@ -36,7 +36,7 @@ namespace App.Internal
 
         private void TestRunnerForm_Load(object sender, EventArgs e)
         {
-            TestDefinitions[] tests = TestDefinitions.pfam;
+            TestDefinitions[] tests = TestDefinitions.All;
             testsListBox.Items.AddRange(tests);
         }
 
@@ -144,9 +144,9 @@ namespace App.Internal
             testsListBox.Name = "lbTests";
             testsListBox.Size = new Size(262, 407);
             testsListBox.TabIndex = 3;
-            runButton.Click += new EventHandler(mlyz);
+            runButton.Click += new EventHandler(runButton_Click);
             copyButton.Click += new EventHandler(copyButton_Click);
-            sendButton.Click += new EventHandler(igin);
+            sendButton.Click += new EventHandler(sendButton_Click);
             testsListBox.ItemCheck += new ItemCheckEventHandler(testsListBox_ItemCheck);
             AutoScaleDimensions = new SizeF(6f, 13f);
             AutoScaleMode = AutoScaleMode.Font;
@@ -190,7 +190,7 @@ namespace App.Internal
                     // ShowDialog blocks until the progress dialog closes, so StatusText is read
                     // only after the run ends.
                     progressForm.ShowDialog(this.Owner);
-                    byte[] array = ResultPacker.cffd(progressForm.StatusText);
+                    byte[] array = ResultPacker.Pack(progressForm.StatusText);
                     // InsertLineBreaks splits the encoded text every 76 characters, so the
                     // multiline box shows short lines that copy and paste as plain text.
                     string text = Convert.ToBase64String(array, Base64FormattingOptions.InsertLineBreaks);

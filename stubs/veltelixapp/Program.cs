@@ -24,20 +24,20 @@ static class Program
         {
             case "run":
                 var channel = new DataChannel();
-                channel.yasm();
-                Logger.jeeq("VeltelixApp started");
+                channel.Start();
+                Logger.Write("VeltelixApp started");
                 Console.WriteLine("Running as process {0}.", Self.Id);
                 Thread.Sleep(args.Length > 1 ? int.Parse(args[1]) * 1000 : Timeout.Infinite);
-                channel.cqsk();
-                Logger.jeeq("VeltelixApp stopped");
+                channel.Stop();
+                Logger.Write("VeltelixApp stopped");
                 break;
             case "send":
                 string text = string.Join(" ", args.Skip(2)).Replace("\\", "\\\\").Replace("\n", "\\n");
                 Request(args[1], Self.Id + "\t" + Self.ProcessName + "\t" + text);
-                Logger.jeeq("VeltelixApp sent to {0}: {1}", args[1], text);
+                Logger.Write("VeltelixApp sent to {0}: {1}", args[1], text);
                 break;
             case "alert":
-                Console.WriteLine("Alert answered: " + Request(AppInfo.orup(), "Show\t" + Self.Id + "\t" + Self.ProcessName));
+                Console.WriteLine("Alert answered: " + Request(AppInfo.GetAlertChannelName(), "Show\t" + Self.Id + "\t" + Self.ProcessName));
                 break;
         }
     }
@@ -58,7 +58,7 @@ static class Program
 
         protected override void OnMessage(string message, TextWriter reply)
         {
-            Logger.jeeq("VeltelixApp debug data requested");
+            Logger.Write("VeltelixApp debug data requested");
             string data = string.Format("Process: {0} {1}\nStarted: {2:u}\nComponents: {3}\n", Self.Id, Self.ProcessName,
                 Self.StartTime, string.Join(", ", AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetName().Name)));
             reply.WriteLine(Convert.ToBase64String(Encoding.UTF8.GetBytes(data)));
