@@ -59,20 +59,20 @@ namespace App.Internal {
             })) ;
         }
 
-        private void writeLine(string y)
+        private void writeLine(string text)
         {
             // Marshals to the UI thread because controls may only be touched there. Re-enables the
-            // inputs; a null y appends nothing.
+            // inputs; a null text appends nothing.
             this.BeginInvoke(new Action(() =>
             {
                 this.txtTestNo.Enabled = true;
                 this.txtArgs.Enabled = true;
                 this.txtName.Enabled = true;
                 this.btnStart.Enabled = true;
-                if (y != null)
+                if (text != null)
                 {
-                    y += Environment.NewLine;
-                    this.txtResult.AppendText(y);
+                    text += Environment.NewLine;
+                    this.txtResult.AppendText(text);
                 }
                 // Clearing the thread here, on the UI thread, is what lets FormClosing and Escape
                 // close the form again.

@@ -99,11 +99,8 @@ namespace App.Internal {
                     /// even when alerts are off.
                     /// </summary>
                     public void DispatchAlert(object state) {
-                        DispatchBase<AlertKind>.Response reply;
                         MainForm.RemoteMonitor.ShowAlert(processId, appName);
-                        reply = new DispatchBase<AlertKind>.Response(AlertKind.Show);
-
-                        subscription.Send(reply);
+                        subscription.Send(new DispatchBase<AlertKind>.Response(AlertKind.Show));
                     }
 
                 }
