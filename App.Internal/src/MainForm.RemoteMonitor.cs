@@ -21,8 +21,8 @@ namespace App.Internal {
 
             public static void Start(System.Windows.Forms.IWin32Window parent_form, bool show_alert) {
                 NativeHelper.NativeInfo info;
-                // A non-zero eventHandle means the monitor is already running, so a second Start keeps
-                // the first parent window, context and channel.
+                // A non-zero eventHandle means the monitor is already running, so a second Start
+                // keeps the first parent window, context and channel.
                 if (eventHandle != IntPtr.Zero)
                     return;
                 parentWindow = parent_form;

@@ -172,8 +172,8 @@ namespace App.Internal {
                 packaged = Launcher.PackageDebugFiles(settings, this.saveFileDialog1.FileName);
             }, null);
 
-            // packaged stays null if packaging threw, since RunWithErrorReport already reported it, so
-            // no send prompt appears.
+            // packaged stays null if packaging threw, since RunWithErrorReport already reported it,
+            // so no send prompt appears.
             if (packaged == null)
                 return;
 
